@@ -5,6 +5,7 @@ using FileExtractor;
 using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -528,7 +529,7 @@ namespace UpdaterVersion10
             //Calculate Free Space
             DirectoryInfo d = new DirectoryInfo(Path.Combine(m_ProgramFilesPath, "TorsaLor"));
             m_ProgramFiles = DirSize(d);
-            m_FreeSpace = DriveFreeSpace("C");
+            m_FreeSpace = DriveFreeSpace(Path.GetPathRoot(Path.GetFullPath(m_ProgramFilesPath)));
 
             Cursor.Current = Cursors.Default;
             if (m_FreeSpace - (m_ProgramFiles + 1000000) < 0)
@@ -571,7 +572,7 @@ namespace UpdaterVersion10
                 {
                     xUpdateDownload dlItem = m_DlQue.Dequeue();
 
-                    string txtUri = "https://downloads.example/downloads/" + dlItem.ftpPath;
+                    string txtUri = ConfigurationManager.AppSettings["DownloadUrl"] + dlItem.ftpPath;
 
                     if (!System.Uri.TryCreate(txtUri, UriKind.Absolute, out Uri uri))
                     {
