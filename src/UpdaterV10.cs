@@ -208,8 +208,7 @@ namespace UpdaterVersion10
                 m_DlQue.Enqueue(item.Value);
             }
 
-            if (!await DownloadUnZipAsync())
-                return;
+            bool downloaded = await DownloadUnZipAsync();
 
             // start the Services, so they are updated.
             //Look for xEngine
@@ -221,6 +220,9 @@ namespace UpdaterVersion10
             rtbAdd("Starting xDataServer Service if it is installed", false);
             if (ServiceInstaller.ServiceIsInstalled("xDataServer"))
                 ServiceInstaller.StartService("xDataServer");
+
+            if (!downloaded)
+                return;
 
             //Completed
             rtbAdd($"Backup of origonal TorsaLor Program Directory and Database Back in {m_ProgramFilesBackup}", false);
@@ -409,7 +411,6 @@ namespace UpdaterVersion10
                         {
                             rtbAdd("Script Completed", false);
                         });
-                        rtbAdd("Script Completed", false);
                     };
                 script.StatementExecuted += (sender, e) =>
                     {

@@ -62,6 +62,23 @@ namespace UpdaterVersion10.Tests
             }
         }
 
+        [Fact]
+        public void Start_RestartsTheServicesWhenADownloadFails()
+        {
+            Install();
+            File.Delete(Path.Combine(Downloads, "xLab", "Version1910", "Release", "bin.zip"));
+            using (var form = Show())
+            {
+                Click(form, "btn_NextStart");
+                Click(form, "btn_UpdateStart");
+                Pump(() => Find(form, "rtb_Progress").Text.Contains("Starting xDataServer Service"), 120);
+                Assert.Contains("something went wrong", Find(form, "rtb_Progress").Text);
+                Assert.Equal("Running", File.ReadAllText(Path.Combine(ProgramData, "ServiceStandIn", "xEngine")));
+                Assert.Equal("Running", File.ReadAllText(Path.Combine(ProgramData, "ServiceStandIn", "xDataServer")));
+                Assert.False(Find(form, "btn_Done").Visible);
+            }
+        }
+
         [Theory]
         [InlineData("INSERT INTO versions VALUES (2, 1, NOW(), 'test', '19', '10', '2', '0')", "xLab is currently at version 19.10.2")]
         [InlineData("INSERT INTO versions VALUES (2, 1, NOW(), 'test', '19', '09', '5', '0')", "xLab is currently at version 19.09.5")]
