@@ -41,9 +41,6 @@ FROM
     versions
 ORDER BY ver_dt DESC ";
 
-                    // This result is never used; the table is queried twice.
-                    var test = connection.Query<VersionsDto>(SQL).ToList();
-
                     var results = await connection.QueryAsync<VersionsDto>(SQL);
 
                     // Index zero of an empty list throws, and the catch turns that into null.
