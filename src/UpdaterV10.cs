@@ -25,7 +25,7 @@ namespace UpdaterVersion10
         private dbMySQLInfo m_dbInfo = null;
         private CancellationTokenSource m_cts = null;
         private string m_LogFile = string.Empty;
-        private string m_xLabXlm = string.Empty;
+        private string m_xLabXml = string.Empty;
         private string m_BackUpZip = string.Empty;
         private string m_ProgramFilesPath = string.Empty;
         private string m_TorsaLorProgramPath = string.Empty;
@@ -58,8 +58,8 @@ namespace UpdaterVersion10
             if (ServiceInstaller.ServiceIsInstalled("MYSQL_TORSALOR") == true)
             {
                 m_HasMySql = true;
-                m_xLabXlm = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "TorsaLor", "xLab", "xLab.xml");
-                m_dbInfo = getInfo(m_xLabXlm);
+                m_xLabXml = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "TorsaLor", "xLab", "xLab.xml");
+                m_dbInfo = getInfo(m_xLabXml);
             }
             else
             {
@@ -353,17 +353,17 @@ namespace UpdaterVersion10
             {
                 foreach (XElement el in xe.Descendants("db"))
                 {
-                    buildConnStr(info, el.Element("url").Value.ToString(), "server");
-                    buildConnStr(info, el.Element("user").Value.ToString(), "user");
-                    buildConnStr(info, el.Element("database").Value.ToString(), "database");
-                    buildConnStr(info, el.Element("port").Value.ToString(), "port");
-                    buildConnStr(info, el.Element("password").Value.ToString(), "password");
+                    buildConnStr(info, el.Element("url").Value, "server");
+                    buildConnStr(info, el.Element("user").Value, "user");
+                    buildConnStr(info, el.Element("database").Value, "database");
+                    buildConnStr(info, el.Element("port").Value, "port");
+                    buildConnStr(info, el.Element("password").Value, "password");
 
-                    info.url = el.Element("url").Value.ToString();
-                    info.user = el.Element("user").Value.ToString();
-                    info.database = el.Element("database").Value.ToString();
-                    info.port = el.Element("port").Value.ToString();
-                    info.password = el.Element("password").Value.ToString();
+                    info.url = el.Element("url").Value;
+                    info.user = el.Element("user").Value;
+                    info.database = el.Element("database").Value;
+                    info.port = el.Element("port").Value;
+                    info.password = el.Element("password").Value;
                     break;
                 }
             }
@@ -416,8 +416,7 @@ namespace UpdaterVersion10
                     {
                         this.InvokeIfRequired(code =>
                         {
-                            int ctLin = ++countLine;
-                            IncProgress(ctLin);
+                            IncProgress(++countLine);
                             rtbAdd("Executed Stmt: " + e.StatementText, false);
                         });
                     };
@@ -517,8 +516,7 @@ namespace UpdaterVersion10
 
         private int GetFileCount(string directory)
         {
-            return Directory.EnumerateFiles(@directory ?? "", "*.*", SearchOption.AllDirectories)
-                .Select(file => file).ToList().Count();
+            return Directory.EnumerateFiles(directory ?? "", "*.*", SearchOption.AllDirectories).Count();
         }
 
         private bool CalculateDiskSpaceRequirements()
@@ -543,8 +541,8 @@ namespace UpdaterVersion10
 
         public static long DriveFreeSpace(string d)
         {
-            DriveInfo eR = new DriveInfo(d);
-            return eR.TotalFreeSpace;
+            DriveInfo drive = new DriveInfo(d);
+            return drive.TotalFreeSpace;
         }
 
         public static long DirSize(DirectoryInfo d)
